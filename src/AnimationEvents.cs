@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AnimationEvents : MonoBehaviour {
+
+    public void SetSlotColumnSprites(int columnIndex)
+	{
+		GameplayManager.Instance.SpinningChangeImagesEvent(columnIndex);
+	}
+}
