@@ -37,10 +37,9 @@ public class CoinsManager : MonoBehaviour {
             PlayerPrefs.SetInt("Coins", coins);
             PlayerPrefs.Save();
 
-            // On a first launch no countdown coroutine is started here, so coinsRewardReady stays
-            // false and the timer does not tick until ClaimCoins or a resume runs
-            // SetCoinsVariables.
+            // A first launch arms a full reward interval and starts counting it down.
             secondsLeftForNextCoinsReward = timeForOneCoinsReward;
+            StartCoroutine("CountSecondsForCoinsReward");
         } else {
             SetCoinsVariables();
         }

@@ -3327,9 +3327,9 @@ public class GameplayManager : MonoBehaviour
 				RefreshCoinsText(coins.ToString());
 				newCasinoUnlockedHolder.GetComponent<NewCasinoUnlocked>().SetNewCasinoUnlocked(GlobalVariables.globalVariables.configSO.casinoImages[(i - 1)], GlobalVariables.globalVariables.configSO.newSkinImages[(i - 1)], GlobalVariables.globalVariables.configSO.casinoLines[i].ToString(), GlobalVariables.globalVariables.configSO.casinoVisitorsRewards[(i - 1)].ToString());
 
-				// Compares line counts at the new and previous level to decide whether to play the
-				// new-line animation. This requires a level of at least 2.
-				if (GlobalVariables.globalVariables.configSO.casinoLines[(PlayerLevelingManager.playerLevel - 1)] != GlobalVariables.globalVariables.configSO.casinoLines[(PlayerLevelingManager.playerLevel - 2)])
+				// Compares the new casino's line count with the previous casino's to decide whether to
+				// play the new-line animation.
+				if (GlobalVariables.globalVariables.configSO.casinoLines[i] != GlobalVariables.globalVariables.configSO.casinoLines[(i - 1)])
 				{
 					newCasinoUnlockedHolder.transform.GetChild(0).Find("BackgroundHolder").GetComponent<Animator>().Play("NewCasinoUnlockedIdle", 0, 0f);
 					yield return new WaitForSeconds(0.8f);
@@ -3409,7 +3409,7 @@ public class GameplayManager : MonoBehaviour
 		newCasinoUnlockedHolder.transform.GetChild(0).GetComponent<Animator>().Play("HideMenu", 0, 0f);
 		yield return new WaitForSeconds(1.5f);
 		newCasinoUnlockedHolder.SetActive(false);
-		newCasinoClosing = true;
+		newCasinoClosing = false;
 		levelUpOpen = false;
 		levelUpHolder.SetActive(false);
 

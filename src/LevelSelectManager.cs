@@ -455,7 +455,7 @@ public class LevelSelectManager : MonoBehaviour
                 GlobalVariables.globalVariables.configSO.casinoVisitorsRewards[3].ToString());
             break;
             default:
-            shouldShowNewCasinoUnlocked = true;
+            shouldShowNewCasinoUnlocked = false;
             break;
         }
 
@@ -721,6 +721,7 @@ public class LevelSelectManager : MonoBehaviour
     public void ShowLuckySpinGame()
     {
         luckySpinGame.SetActive(true);
+        luckySpinGame.GetComponent<LuckySpinGame>().StartGame();
 
         luckySpinGame.transform.GetChild(0).GetComponent<Animator>().Play("ShowMenu", 0, 0);
     }

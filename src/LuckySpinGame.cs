@@ -175,8 +175,7 @@ public class LuckySpinGame : MonoBehaviour
         }
         else
         {
-            // Read from GameplayManager even in MainMenu, so it must exist there too.
-            if (GameplayManager.Instance.autoSpin)
+            if (SceneManager.GetActiveScene().name != "MainMenu" && GameplayManager.Instance.autoSpin)
                 StartCoroutine("AutoSpinCoroutine");
         }
     }
