@@ -1488,9 +1488,9 @@ public class GameplayManager : MonoBehaviour
 								if (numOfConescutiveSpins == 10)
 								{
 									Instance.UnlockAchievement(4, 1);
-									Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.specialAchievementsSprites[0], GlobalVariables.globalVariables.configSO.specialAchievementsStrings[0], GlobalVariables.globalVariables.configSO.specialAchievementsRewards[0]);
-									coins += GlobalVariables.globalVariables.configSO.specialAchievementsRewards[0];
-									CoinsManager.coinsManager.EarnCoins(GlobalVariables.globalVariables.configSO.specialAchievementsRewards[0]);
+									Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.specialAchievementsSprites[1], GlobalVariables.globalVariables.configSO.specialAchievementsStrings[1], GlobalVariables.globalVariables.configSO.specialAchievementsRewards[1]);
+									coins += GlobalVariables.globalVariables.configSO.specialAchievementsRewards[1];
+									CoinsManager.coinsManager.EarnCoins(GlobalVariables.globalVariables.configSO.specialAchievementsRewards[1]);
 									RefreshCoinsText(CoinsManager.coins.ToString());
 								}
 								else
