@@ -113,6 +113,11 @@ namespace SlotPlayer
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             {
                 MethodInfo m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (m != null && m.GetParameters().Length > 1)
+                {
+                    Call(mb, m, arg);
+                    return;
+                }
                 if (m == null || m.GetParameters().Length != 1) continue;
                 Type type = m.GetParameters()[0].ParameterType;
                 try
@@ -127,6 +132,33 @@ namespace SlotPlayer
                 break;
             }
             go.SendMessage(method, value);
+        }
+
+        // A method of several parameters, as the scripts' own callers would call it: ARG's words
+        // in order, the last one taking the rest of the line.
+        void Call(MonoBehaviour mb, MethodInfo m, string arg)
+        {
+            ParameterInfo[] ps = m.GetParameters();
+            string[] words = (arg ?? string.Empty).Split(' ', ps.Length, StringSplitOptions.RemoveEmptyEntries);
+            object[] values = new object[ps.Length];
+            try
+            {
+                for (int i = 0; i < ps.Length; i++)
+                    values[i] = Convert.ChangeType(words[i], ps[i].ParameterType, CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                output.WriteLine("[player] " + m.Name + " takes " + ps.Length + " values, not '" + arg + "'");
+                return;
+            }
+            try
+            {
+                m.Invoke(mb, values);
+            }
+            catch (TargetInvocationException e)
+            {
+                output.WriteLine("[exception] " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
+            }
         }
 
         public void Show(string objectName)
