@@ -976,7 +976,7 @@ public class LevelSelectManager : MonoBehaviour
 
             //Tens
             numberParsed = (level % 100) / 10;
-            if(numberParsed > 0)
+            if(numberParsed > 0 || level >= 100)
             {
                 Instantiate(numberSprites[numberParsed], levelUnlockedSpritesNumberHolder.transform);
             }
