@@ -81,13 +81,15 @@ namespace SlotPlayer
             GameObject lineSet = Build.Obj("LineSet", ui);
             g.lineSetAnimator = Build.Anim(lineSet, true);
             GameObject lineOffers = Build.Obj("LineOffers", lineSet);
-            for (int n = 27; n >= 1; n--) Offer(lineOffers, "Lines" + n);
+            for (int n = 27; n >= 1; n--) Offer(lineOffers, "Lines", n);
             g.linesOffersHolder = lineOffers.transform;
+            Build.VisibleWhen[lineOffers] = () => g.lineSetAnimator.state == "ShowOffers";
             GameObject betSet = Build.Obj("BetSet", ui);
             g.betSetAnimator = Build.Anim(betSet, true);
             GameObject betOffers = Build.Obj("BetOffers", betSet);
-            foreach (int bet in g.betsPerLine) Offer(betOffers, "Bet" + bet);
+            foreach (int bet in g.betsPerLine) Offer(betOffers, "Bet", bet);
             g.betOffersHolder = betOffers.transform;
+            Build.VisibleWhen[betOffers] = () => g.betSetAnimator.state == "ShowOffers";
             g.autoSpinSetAnimator = Build.Anim(ui, "AutoSpinSet", true);
 
             GameObject spin = Build.Obj("SpinButton", ui);
@@ -186,11 +188,14 @@ namespace SlotPlayer
             g.spinningMusic = Build.Clip(level.ToLowerInvariant() + "_music", 60f);
         }
 
-        static void Offer(GameObject parent, string name)
+        // A choice in the line or bet menu, seen while its menu is open.
+        static void Offer(GameObject parent, string name, int value)
         {
-            OfferButton offer = Build.Obj(name, parent).Add<OfferButton>();
-            offer.selectedHolder = Build.Obj("Selected", offer.gameObject, false);
-            offer.notSelectedHolder = Build.Obj("NotSelected", offer.gameObject);
+            OfferButton offer = Build.Obj(name + value, parent).Add<OfferButton>();
+            offer.selectedHolder = Build.Image(offer.gameObject, "Selected", "offer_selected").gameObject;
+            offer.selectedHolder.SetActive(false);
+            offer.notSelectedHolder = Build.Image(offer.gameObject, "NotSelected", "offer").gameObject;
+            Build.Text(offer.gameObject, "Value", value.ToString());
         }
 
         // The double-or-nothing game: six cards of the last game's row, five to guess in turn.

@@ -428,9 +428,9 @@ public class GameplayManager : MonoBehaviour
 			hitsPerLine.Add(0);
 		}
 
-		// Line offers are ordered from most lines to fewest, so child index equals maxLines minus
-		// the line count. The leading children above the unlocked maximum are hidden. Example: 27
-		// children with maxLines 20 hides children 0 to 6.
+		// Line offers are ordered from most lines to fewest, so child index equals the child count
+		// minus the line count. The leading children above the unlocked maximum are hidden.
+		// Example: 27 children with maxLines 20 hides children 0 to 6.
 		for (int i = 0; i < linesOffersHolder.childCount - GlobalVariables.maxLines; i++)
 		{
 			linesOffersHolder.GetChild(i).gameObject.SetActive(false);
@@ -491,8 +491,7 @@ public class GameplayManager : MonoBehaviour
 		RefreshLinesPlayingText();
 		RefreshPlayerExperience();
 		// The first call only records firstTimeLinesSet and does not redraw lines or close the
-		// menu. GetChild(maxLines - 0) on a fresh install relies on linesOffersHolder having a
-		// child at index maxLines.
+		// menu.
 		SetNumberOfLinesPrayerIsGamblingOn(linesPlaying);
 		// Set before SetBetPerLine, because that method looks up the current perLineBet in
 		// betsPerLine to deselect its button. A value missing from the array would give index -1.
@@ -3017,9 +3016,11 @@ public class GameplayManager : MonoBehaviour
 
 	public void IncreaseLinesPlayingNumber()
 	{
-		if (linesPlaying < lines.Count)
+		if (linesPlaying < GlobalVariables.maxLines)
 		{
 			linesPlaying++;
+			totalBet = linesPlaying * perLineBet;
+			totalBetText.text = totalBet.ToString();
 			// The newly added line is the last active one, at index linesPlaying-1.
 			ShowLine(linesPlaying - 1);
 			PlayerPrefs.SetInt("LinesPlaying", linesPlaying);
@@ -3036,6 +3037,8 @@ public class GameplayManager : MonoBehaviour
 			// removed line.
 			ShowNotLine(linesPlaying - 1);
 			linesPlaying--;
+			totalBet = linesPlaying * perLineBet;
+			totalBetText.text = totalBet.ToString();
 			PlayerPrefs.SetInt("LinesPlaying", linesPlaying);
 			PlayerPrefs.Save();
 			RefreshLinesPlayingText();
@@ -3138,8 +3141,8 @@ public class GameplayManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Changes the active line count and recomputes totalBet. The offer child index is maxLines
-	/// minus the line count. Example: maxLines 20 and 5 lines gives child 15.
+	/// Changes the active line count and recomputes totalBet. The offer child index is the child
+	/// count minus the line count. Example: 27 children and 5 lines gives child 22.
 	/// </summary>
 	public void SetNumberOfLinesPrayerIsGamblingOn(int linesNumberPlaying)
 	{
@@ -3147,9 +3150,9 @@ public class GameplayManager : MonoBehaviour
 		{
 			SoundManager.Instance.Play_ButtonClick();
 
-			linesOffersHolder.GetChild(GlobalVariables.maxLines - linesPlaying).GetComponent<OfferButton>().DeselectOffer();
+			linesOffersHolder.GetChild(linesOffersHolder.childCount - linesPlaying).GetComponent<OfferButton>().DeselectOffer();
 			linesPlaying = linesNumberPlaying;
-			linesOffersHolder.GetChild(GlobalVariables.maxLines - linesPlaying).GetComponent<OfferButton>().SelectOffer();
+			linesOffersHolder.GetChild(linesOffersHolder.childCount - linesPlaying).GetComponent<OfferButton>().SelectOffer();
 			currentLinesPlayingText.text = linesPlaying.ToString();
 			totalBet = linesPlaying * perLineBet;
 			totalBetText.text = totalBet.ToString();
@@ -3205,9 +3208,9 @@ public class GameplayManager : MonoBehaviour
 	{
 		if (!spinning && !freeSpin)
 		{
-			linesOffersHolder.GetChild(GlobalVariables.maxLines - linesPlaying).GetComponent<OfferButton>().DeselectOffer();
+			linesOffersHolder.GetChild(linesOffersHolder.childCount - linesPlaying).GetComponent<OfferButton>().DeselectOffer();
 			linesPlaying = GlobalVariables.maxLines;
-			linesOffersHolder.GetChild(GlobalVariables.maxLines - linesPlaying).GetComponent<OfferButton>().SelectOffer();
+			linesOffersHolder.GetChild(linesOffersHolder.childCount - linesPlaying).GetComponent<OfferButton>().SelectOffer();
 			currentLinesPlayingText.text = linesPlaying.ToString();
 			totalBet = linesPlaying * perLineBet;
 			totalBetText.text = totalBet.ToString();
