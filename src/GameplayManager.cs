@@ -4285,7 +4285,7 @@ public class GameplayManager : MonoBehaviour
 
 			number = (level %= 100) / 10;
 
-			if (number > 0)
+			if (number > 0 || levelUnlockedSpritesNumberHolder.transform.childCount > 0)
 			{
 				Instantiate(numberSprites[number], levelUnlockedSpritesNumberHolder.transform);
 			}

@@ -203,5 +203,30 @@ namespace SlotTests
                 Assert.Equal(18, w.SavedInt("MaxLines"));
             }
         }
+
+        [Fact]
+        public void TheLevelUpNumberKeepsItsTensDigit()
+        {
+            using (var w = new World())
+            {
+                w.ToLevel().Run("GameplayManager SetUnlockedLevelNumber 105");
+                Transform digits = GameplayManager.Instance.levelUnlockedSpritesNumberHolder.transform;
+                Assert.Equal("105", string.Concat(Enumerable.Range(0, digits.childCount)
+                    .Select(i => digits.GetChild(i).GetComponent<UnityEngine.UI.Image>().sprite.name.Substring(6))));
+            }
+        }
+
+        [Fact]
+        public void AVipsTenthDayOfSpinsPaysTheTenDaysAchievement()
+        {
+            string yesterday = System.DateTime.Now.AddDays(-1).ToShortDateString();
+            using (var w = new World(1, SpinTests.Reels(0, 1, 2, 3, 4), SpinTests.Saved("IzVIP", 1, "LastSpinDate", yesterday, "ConsecutiveSpinDays", 9)))
+            {
+                w.ToLevel().Run("GameplayManager BetButton");
+                Assert.Equal(1, w.SavedInt("SpecialAchievement1"));
+                // Its own reward of 10000, and with it 10,000 in pocket (500, +10% for a VIP).
+                Assert.Equal(5000 - 15 + 10000 + 550, w.SavedInt("Coins"));
+            }
+        }
     }
 }
