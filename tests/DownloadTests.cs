@@ -138,6 +138,12 @@ namespace SlotTests
                 w.Run("wait 4");
                 Assert.Equal("Level3", Engine.ActiveScene);
                 Assert.Equal(1, server.Served(Bundle, 1));
+
+                // With no server at all the saved version opens from the cache.
+                server.Dispose();
+                w.Restart();
+                ToSlots(w).Run("Slot3 SlotSelected", "wait 4");
+                Assert.Equal("Level3", Engine.ActiveScene);
             }
         }
 

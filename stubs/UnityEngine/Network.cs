@@ -59,7 +59,7 @@ namespace UnityEngine
             return server.TrimEnd('/') + "/" + uri.Host + uri.PathAndQuery;
         }
 
-        // Keeps each bundle by its address and version.
+        // Keeps each bundle by the file name in its address, and its version.
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {
             string file = Caching.FileFor(url, version);
@@ -105,8 +105,8 @@ namespace UnityEngine
 
         internal static string FileFor(string url, int version)
         {
-            var name = new StringBuilder();
-            foreach (char c in url) name.Append(char.IsLetterOrDigit(c) ? c : '_');
+            string name = url.Split('?')[0];
+            name = name.Substring(name.LastIndexOf('/') + 1);
             return Path.Combine(folder, name + "@" + version);
         }
 
