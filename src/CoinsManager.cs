@@ -99,9 +99,9 @@ public class CoinsManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Ticks once per real-time second, so the countdown ignores Time.timeScale. At zero it rearms
-    /// the full interval for display and flags the reward as ready. It is stopped only through
-    /// OnApplicationPause.
+    /// Ticks once per real-time second, so the countdown ignores Time.timeScale. At zero it flags
+    /// the reward as ready and leaves the wait at zero until ClaimCoins starts the next interval.
+    /// It is stopped only through OnApplicationPause.
     /// </summary>
     private IEnumerator CountSecondsForCoinsReward() {
         while(secondsLeftForNextCoinsReward > 0) {
@@ -109,7 +109,6 @@ public class CoinsManager : MonoBehaviour {
             secondsLeftForNextCoinsReward--;
         }
 
-        secondsLeftForNextCoinsReward = timeForOneCoinsReward;
         coinsRewardReady = true;
     }
 

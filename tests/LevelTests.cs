@@ -63,6 +63,18 @@ namespace SlotTests
                 Assert.Contains("CountDownText: \"02:00:00\"", w.Show());
                 Assert.Equal(6000, w.SavedInt("Coins"));
             }
+            // The wait runs out during play: the reward still waits after quitting.
+            using (var w = new World(1, null, SavedWait(20)))
+            {
+                w.ToLevel().Run("wait 10");
+                Assert.Contains("CountDownText: \"00:00:00\"", w.Show("FreeCoinsHolder"));
+                Assert.Contains("[native] SendNotification(\"0\"", w.Logged("quit"));
+                w.Restart();
+                w.ToLevel();
+                Assert.Contains("ClaimTokens: <Claim>", w.Show("FreeCoinsHolder"));
+                w.Run("GameplayManager CollectCoinsReward");
+                Assert.Equal(6000, w.SavedInt("Coins"));
+            }
         }
 
         [Fact]
