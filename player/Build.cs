@@ -30,10 +30,10 @@ namespace SlotPlayer
             return s;
         }
 
-        public static Sprite[] Sprites(string prefix, int count)
+        public static Sprite[] Sprites(string prefix, int count, int first = 1)
         {
             var list = new Sprite[count];
-            for (int i = 0; i < count; i++) list[i] = Sprite(prefix + "_" + (i + 1));
+            for (int i = 0; i < count; i++) list[i] = Sprite(prefix + "_" + (i + first));
             return list;
         }
 

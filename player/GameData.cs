@@ -24,8 +24,9 @@ namespace SlotPlayer
             GameData data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(path), options);
             ConfigScriptableObject c = data.config;
             c.name = "Config";
-            c.casinoImages = Build.Sprites("casino", c.casinoLines.Length);
-            c.newSkinImages = Build.Sprites("skin", c.casinoLines.Length);
+            // The new-casino popup's pictures: entry 0 is the second casino, as in casinoVisitorsRewards.
+            c.casinoImages = Build.Sprites("casino", c.casinoVisitorsRewards.Length, 2);
+            c.newSkinImages = Build.Sprites("skin", c.casinoVisitorsRewards.Length, 2);
             c.winachievementsSprites = Build.Sprites("win_achievement", c.winAchievementsStrings.Length);
             c.casinoVisitorsSprites = Build.Sprites("visitor_achievement", c.casinoVisitorsStrings.Length);
             c.moneyInPocketSprites = Build.Sprites("pocket_achievement", c.moneyInPocketStrings.Length);

@@ -2856,9 +2856,8 @@ public class GameplayManager : MonoBehaviour
 				totalExperienceForLevel = PlayerLevelingManager.nextLevelExperienceRequired - PlayerLevelingManager.previousLevelExperienceRequired;
 				collectedExperienceForLevel = PlayerLevelingManager.playerExperience - PlayerLevelingManager.previousLevelExperienceRequired;
 				currentProgressBarValue = (float)collectedExperienceForLevel / (float)totalExperienceForLevel;
-				// The same amount is added again to the target after a level-up, based on
-				// post-level-up progress.
-				incProgressBarValue = (float)(collectedExperienceForLevel + amount) / (float)totalExperienceForLevel;
+				// The collected experience already holds the gain, so it is the new target.
+				incProgressBarValue = (float)collectedExperienceForLevel / (float)totalExperienceForLevel;
 				experienceProgressBar.fillAmount = currentProgressBarValue;
 			}
 		}

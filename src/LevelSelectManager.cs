@@ -312,8 +312,8 @@ public class LevelSelectManager : MonoBehaviour
             experienceProgressBar.fillAmount = currentProgressBarValue;
             yield return new WaitForSeconds(0.02f);
 
-            // The level-up check sits inside the loop, so a single large amount can cross more
-            // than one level, with one level-up shown for each.
+            // The level-up check sits inside the loop, so the level-up shows as the bar passes the
+            // level boundary; the target is then the new level's fill.
             if(PlayerLevelingManager.playerLevelingManager.CheckForLevelUp())
             {
                 PlayerLevelingManager.playerLevelingManager.LevelUp();
@@ -326,7 +326,7 @@ public class LevelSelectManager : MonoBehaviour
                 currentLevelExperience = PlayerLevelingManager.nextLevelExperienceRequired - PlayerLevelingManager.previousLevelExperienceRequired;
                 currentLevelExperienceCollected = PlayerLevelingManager.playerExperience - PlayerLevelingManager.previousLevelExperienceRequired;
                 currentProgressBarValue = ((float)currentLevelExperienceCollected) / ((float)currentLevelExperience);
-                incProgressBarValue = ((float)(currentLevelExperienceCollected + amount)) / ((float)currentLevelExperience);
+                incProgressBarValue = ((float)currentLevelExperienceCollected) / ((float)currentLevelExperience);
                 experienceProgressBar.fillAmount = currentProgressBarValue;
             }
         }

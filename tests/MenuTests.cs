@@ -194,6 +194,8 @@ namespace SlotTests
                 w.ToMenu().Run("LevelSelectManager ShowLuckySpinGame", "LuckySpinGame Spin", "wait 9");
                 string up = w.Show();
                 Assert.Contains("LevelHolder/LevelText: \"11\"", up);
+                // 27500 is where level 11 starts.
+                Assert.Contains("LevelHolder/ExperienceBar: [experience_bar] fill 0.00", up);
                 Assert.Contains("popup Canvas/Popups/LevelUpHolder", up);
                 Assert.Contains("LevelUpHolder/AnimationHolder/LevelText: \"11\"", up);
                 Assert.Contains("NewScatterHolder/Value: \"2\"", up);
@@ -204,6 +206,8 @@ namespace SlotTests
                 string casino = w.Show();
                 Assert.Contains("NewCasinoUnlockedHolder/AnimationHolder/BackgroundHolder/NewLinesText: \"18\"", casino);
                 Assert.Contains("EnterCasinoCoinsText: \"10000\"", casino);
+                Assert.Contains("CasinoImage: [casino_2]", casino);
+                Assert.Contains("NewSkinImage: [skin_2]", casino);
                 w.Run("LevelSelectManager HideNewCasinoUnlocked", "wait 1.6");
                 string closed = w.Show();
                 Assert.DoesNotContain("LevelUpHolder", closed);

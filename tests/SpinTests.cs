@@ -264,8 +264,8 @@ namespace SlotTests
         [Fact]
         public void ALevelUpShowsItsPopupThenTheNewCasinoWithItsLinesAndBet()
         {
-            // Level 11 opens casino 2 (18 lines); here it also brings a bet of 10.
-            using (var w = new World(1, data => { Reels(0, 1, 2, 3, 4)(data); data.config.levelPrefs[10].addMaxBet = 10; },
+            // Level 11 opens casino 2 (18 lines); here it also brings a bet of 10, and lasts 100.
+            using (var w = new World(1, data => { Reels(0, 1, 2, 3, 4)(data); data.config.levelPrefs[10].addMaxBet = 10; data.config.levelPrefs[11].experience = 27600; },
                 Saved("PlayerLevel", 10, "PlayerExperience", 27490)))
             {
                 w.ToLevel();
@@ -274,6 +274,7 @@ namespace SlotTests
                 string levelUp = w.Show();
                 Assert.Contains("popup Canvas/Popups/LevelUpHolder", levelUp);
                 Assert.Contains(Ui + "LevelHolder/LevelText: \"11\"", levelUp);
+                Assert.Contains(Ui + "LevelHolder/ExperienceBar: [experience_bar] fill 0.05", levelUp);
                 Assert.Equal(2, levelUp.Split('\n').Count(l => l.Contains("LevelNumber/Digit1(Clone): [digit_1]")));
                 w.Run("wait 1.5");
                 Assert.Contains("NewBetHolder/Value: \"10\"", w.Show());
@@ -284,6 +285,8 @@ namespace SlotTests
                 Assert.Contains("BackgroundHolder: <NewLineOpen>", casino);
                 Assert.Contains("BackgroundHolder/NewLinesText: \"18\"", casino);
                 Assert.Contains("BackgroundHolder/EnterCasinoCoinsText: \"10000\"", casino);
+                Assert.Contains("CasinoImage: [casino_2]", casino);
+                Assert.Contains("NewSkinImage: [skin_2]", casino);
                 // The visitor reward, and with it 10,000 in pocket (500).
                 Assert.Equal(4985 + 10000 + 500, w.SavedInt("Coins"));
 
