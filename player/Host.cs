@@ -90,6 +90,10 @@ namespace SlotPlayer
                 case "quit":
                     Application.Quit();
                     return;
+                case "scroll":
+                    Scroll(float.Parse(rest, CultureInfo.InvariantCulture));
+                    Engine.Frame();
+                    return;
             }
             if (parts.Length < 2)
             {
@@ -161,6 +165,14 @@ namespace SlotPlayer
             }
         }
 
+        // A flick of the scene's scroll list (the menu's slots) at that horizontal speed.
+        void Scroll(float speed)
+        {
+            var scrollRect = (ScrollRect)UnityEngine.Object.FindObjectOfType(typeof(ScrollRect));
+            if (scrollRect == null) output.WriteLine("[player] nothing to scroll");
+            else scrollRect.velocity = new Vector2(speed, 0f);
+        }
+
         public void Show(string objectName)
         {
             output.WriteLine("scene " + SceneManager.GetActiveScene().name);
@@ -170,8 +182,14 @@ namespace SlotPlayer
                 return;
             }
             GameObject go = GameObject.Find(objectName);
-            if (go == null) output.WriteLine("[player] no active object " + objectName);
-            else Print(go, true);
+            if (go == null)
+            {
+                output.WriteLine("[player] no active object " + objectName);
+                return;
+            }
+            Print(go, true);
+            Vector3 at = go.transform.localPosition;
+            output.WriteLine(PathOf(go) + ": at " + at.x.ToString("0.##", CultureInfo.InvariantCulture) + ", " + at.y.ToString("0.##", CultureInfo.InvariantCulture));
         }
 
         void Print(GameObject go, bool detailed)

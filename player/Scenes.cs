@@ -168,6 +168,7 @@ namespace SlotPlayer
             GameObject scroll = Build.Obj("ScrollRect", slots);
             ScrollRect scrollRect = scroll.Add<ScrollRect>();
             GameObject list = Build.Obj("ScrollObjectHolder", scroll);
+            scrollRect.content = (RectTransform)list.transform;
             for (int i = 0; i < c.casinoUnlockLevels.Length; i++)
             {
                 GameObject slot = Build.Obj("Slot" + (i + 1), list);
@@ -190,6 +191,7 @@ namespace SlotPlayer
             Paralax p = paralax.Add<Paralax>();
             p.paralaxSpeed = 0.1f;
             p.mainScrollRect = scrollRect;
+            scrollRect.onValueChanged.AddListener(value => p.MoveBackground());
 
             GameObject settings = Settings(canvas, out Image musicOff, out Image soundOff);
             m.settingsMenuHolder = settings;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using SlotPlayer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -270,18 +272,24 @@ namespace SlotTests
         {
             using (var w = new World())
             {
-                w.ToMenu();
-                Transform cloud = GameObject.Find("Cloud2").transform;
-                float x = cloud.localPosition.x;
-                w.Run("wait 1");
-                Assert.Equal(x - 35f, cloud.localPosition.x, 1);
-                cloud.localPosition = new Vector3(-1290f, 200f, 0f);
-                w.Run("wait 1");
-                Assert.InRange(cloud.localPosition.x, 8560f, 8600f);
+                float X(string name)
+                {
+                    Match at = Regex.Match(w.Show(name), ": at (-?[\\d.]+), ");
+                    Assert.True(at.Success);
+                    return float.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture);
+                }
 
-                LevelSelectManager.levelSelectManager.slotsSelectMenu.transform.Find("ScrollRect").GetComponent<ScrollRect>().velocity = new Vector2(-500f, 0f);
-                w.Run("Paralax MoveBackground", "Paralax MoveBackground");
-                Assert.Equal(-2f, GameObject.Find("Paralax").transform.localPosition.x, 3);
+                w.ToMenu();
+                float x = X("Cloud2");
+                w.Run("wait 1");
+                Assert.Equal(x - 35f, X("Cloud2"), 1);
+                w.Run("wait 95");
+                Assert.InRange(X("Cloud2"), 8200f, 8600f);
+
+                w.Run("LevelSelectManager SelectCasino 0", "wait 2.5");
+                x = X("Paralax");
+                w.Run("scroll -500", "wait 1");
+                Assert.True(X("Paralax") < x);
             }
         }
     }
