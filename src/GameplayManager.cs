@@ -1870,11 +1870,11 @@ public class GameplayManager : MonoBehaviour
 			}
 
 			// CheckNearMiss encodes its result: a positive value is a left-to-right near miss, a
-			// negative value is right-to-left, 77 stands for line 0 (which has no sign), and -1
+			// negative value is right-to-left, 77 stands for line 0 (which has no sign), and 0
 			// means none.
 			int nearMissLine = CheckNearMiss(); 
 
-			if (nearMissLine != -1)
+			if (nearMissLine != 0)
 			{
 				int hitIndex = -1;
 
@@ -2245,7 +2245,7 @@ public class GameplayManager : MonoBehaviour
 	/// </summary>
 	public int CheckNearMiss()
 	{
-		int index = -1;
+		int index = 0;
 
 		for (int i = 0; i < linesPlaying; i++) //check all lines only for 4 in a row
 		{

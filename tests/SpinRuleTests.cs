@@ -1,4 +1,5 @@
 using System.Linq;
+using SlotPlayer;
 using UnityEngine;
 using Xunit;
 
@@ -58,7 +59,7 @@ namespace SlotTests
                 g.linesPlaying = 15;
                 int NearMiss(params string[] rows) { Grid(g, rows); return g.CheckNearMiss(); }
 
-                Assert.Equal(-1, NearMiss(Noise, Noise, Noise));
+                Assert.Equal(0, NearMiss(Noise, Noise, Noise));
                 // Line 1 (index 0, coded 77) from the left, the wild counting.
                 Assert.Equal(77, NearMiss(Noise, "01000", Noise));
                 Assert.Equal(77, NearMiss(Noise, "0W100", Noise));
@@ -67,8 +68,29 @@ namespace SlotTests
                 Assert.Equal(-77, NearMiss(Noise, "F1111", Noise));
                 // Line 2 (index 1) is row 0; not checked while only line 1 is played.
                 Assert.Equal(1, NearMiss("01000", Noise, Noise));
+                Assert.Equal(-1, NearMiss("288W8", Noise, Noise));
                 g.linesPlaying = 1;
-                Assert.Equal(-1, NearMiss("01000", Noise, Noise));
+                Assert.Equal(0, NearMiss("01000", Noise, Noise));
+            }
+            // A spin that stops with line 2 reading 2 8 8 W 8 and no other line alike shows it.
+            using (var w = new World(1, data =>
+            {
+                // With seed 1 the top, middle and bottom rows show these entries, reel by reel:
+                // 3 2 1, 0 6 5, 5 4 3, 5 4 3 and 2 1 0.
+                Reels r = data.levels["Level1"];
+                r.reel1 = new[] { 9, 5, 0, 2, 9, 9, 9 };
+                r.reel2 = new[] { 8, 9, 9, 9, 9, 6, 1 };
+                r.reel3 = new[] { 9, 9, 9, 7, 2, 8, 9 };
+                r.reel4 = new[] { 9, 9, 9, 9, 3, 10, 9 };
+                r.reel5 = new[] { 0, 4, 8, 9, 9, 9, 9 };
+            }))
+            {
+                w.ToLevel().Run("GameplayManager BetButton", "wait 5");
+                string shown = w.Show();
+                Assert.Contains("popup Canvas/Popups/NearMissHolder", shown);
+                Assert.Contains("WinHolder/RoundWonText: \"0\"", shown);
+                w.Run("wait 2.5");
+                Assert.Contains("Lines/Line2: <NearMiss>", w.Show());
             }
         }
 
