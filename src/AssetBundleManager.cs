@@ -267,6 +267,7 @@ public class AssetBundleManager : MonoBehaviour {
                     }
                     LevelSelectManager.levelSelectManager.canSelectLevel = true;
                 }
+                loader.Dispose();
                 yield break;
             }
 
@@ -292,6 +293,7 @@ public class AssetBundleManager : MonoBehaviour {
                 }
                 LevelSelectManager.levelSelectManager.canSelectLevel = true;
             }
+            loader.Dispose();
             yield break;
         }
 

@@ -61,7 +61,7 @@ public class AutoSpinButton : MonoBehaviour
 
             case GameplayManager.AutoSpinButtonStates.FreeSpinsLeft:
                 freeSpinsLeftHolder.SetActive(true);
-                if (spinsLeftHolder.activeInHierarchy && currentState != GameplayManager.AutoSpinButtonStates.SpinsLeft)
+                if (spinsLeftHolder.activeInHierarchy && newState != GameplayManager.AutoSpinButtonStates.SpinsLeft)
                 {
                     Debug.Log("t5");
                     spinsLeftHolder.GetComponent<Animator>().Play("HideSpinsLeft", 0, 0);
@@ -77,7 +77,7 @@ public class AutoSpinButton : MonoBehaviour
 
             case GameplayManager.AutoSpinButtonStates.SpinsLeft:
                 spinsLeftHolder.SetActive(true);
-                if (freeSpinsLeftHolder.activeInHierarchy && currentState != GameplayManager.AutoSpinButtonStates.FreeSpinsLeft)
+                if (freeSpinsLeftHolder.activeInHierarchy && newState != GameplayManager.AutoSpinButtonStates.FreeSpinsLeft)
                 {
                     Debug.Log("t6");
                     freeSpinsLeftHolder.GetComponent<Animator>().Play("HideSpinsLeft", 0, 0);

@@ -86,6 +86,7 @@ public class CoinsManager : MonoBehaviour {
         // that time to the remaining wait.
         if (((int)timeLeftForReward.TotalSeconds) >= PlayerPrefs.GetInt("TimeLeftForCoinsReward")) {
             coinsRewardReady = true;
+            secondsLeftForNextCoinsReward = 0;
         } else {
             coinsRewardReady = false;
             secondsLeftForNextCoinsReward = PlayerPrefs.GetInt("TimeLeftForCoinsReward");

@@ -3276,8 +3276,9 @@ public class GameplayManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(1.5f);
 
-		// levelPrefs is indexed by level minus one, so level 1 reads entry 0.
-		if (GlobalVariables.globalVariables.configSO.levelPrefs[(PlayerLevelingManager.playerLevel - 1)].addMaxBet > 0)
+		// levelPrefs is indexed by level minus one, so level 1 reads entry 0. Past the table no bet
+		// is added.
+		if (PlayerLevelingManager.playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[(PlayerLevelingManager.playerLevel - 1)].addMaxBet > 0)
 		{
 			newBetHolder.transform.GetChild(0).GetComponent<Text>().text = GlobalVariables.globalVariables.configSO.levelPrefs[(PlayerLevelingManager.playerLevel - 1)].addMaxBet.ToString();
 			newBetHolder.GetComponent<Animator>().Play("Show", 0, 0f);
@@ -3288,7 +3289,7 @@ public class GameplayManager : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.4f);
 
-		if (GlobalVariables.globalVariables.configSO.levelPrefs[(PlayerLevelingManager.playerLevel - 1)].addMaxBet > 0)
+		if (PlayerLevelingManager.playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[(PlayerLevelingManager.playerLevel - 1)].addMaxBet > 0)
 		{
 			newBetHolder.GetComponent<Animator>().Play("Hide", 0, 0f);
 		}
@@ -3484,7 +3485,7 @@ public class GameplayManager : MonoBehaviour
 	public void OpenRedBlackGame()
 	{
 		StopCoroutine("ShowWinLinesCoroutine");
-		StopCoroutine("ShowWinLinesCoroutine");
+		StopCoroutine("ShowFullWinLinesCoroutine");
 		StartCoroutine("OpenRedBlackGameCoroutine");
 	}
 
@@ -3777,6 +3778,7 @@ public class GameplayManager : MonoBehaviour
 	public void ShowAchievementsPopup()
 	{
 		StopCoroutine("HideAchievementsPopupCoroutine");
+		achievementsPopupClosing = false;
 		achievementsPopup.SetActive(true);
 
 		if (!GlobalVariables.isVIP)

@@ -355,14 +355,15 @@ public class LevelSelectManager : MonoBehaviour
         yield return new WaitForSeconds(1.5f);
 
         // Compares this level with the one before, so it needs playerLevel to be at least 2;
-        // levelPrefs is zero-based, which makes playerLevel - 1 the current level's entry.
-        if(GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].scatterFactor > GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 2].scatterFactor)
+        // levelPrefs is zero-based, which makes playerLevel - 1 the current level's entry. Past the
+        // table nothing new is shown.
+        if(PlayerLevelingManager.playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].scatterFactor > GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 2].scatterFactor)
         {
             newScatterHolder.transform.GetChild(0).GetComponent<Text>().text = GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].scatterFactor.ToString();
             newScatterHolder.GetComponent<Animator>().Play("Show", 0, 0);
         }
 
-        if(GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].addMaxBet > 0)
+        if(PlayerLevelingManager.playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].addMaxBet > 0)
         {
             newBetHolder.transform.GetChild(0).GetComponent<Text>().text = GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].addMaxBet.ToString();
             newBetHolder.GetComponent<Animator>().Play("Show", 0, 0);
@@ -375,12 +376,12 @@ public class LevelSelectManager : MonoBehaviour
 
         // Uses the same tests as ShowNewBetAndScatter, so only the holders that were shown get a
         // Hide animation.
-        if(GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].scatterFactor > GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 2].scatterFactor)
+        if(PlayerLevelingManager.playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].scatterFactor > GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 2].scatterFactor)
         {
             newScatterHolder.GetComponent<Animator>().Play("Hide", 0, 0);
         }
 
-        if(GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].addMaxBet > 0)
+        if(PlayerLevelingManager.playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[PlayerLevelingManager.playerLevel - 1].addMaxBet > 0)
         {
             newBetHolder.GetComponent<Animator>().Play("Hide", 0, 0);
         }
@@ -533,6 +534,7 @@ public class LevelSelectManager : MonoBehaviour
         // Stops a pending hide, so reopening during the close animation does not disable the
         // pop-up straight after it appears.
         StopCoroutine("HideAchievementsPopupCoroutine");
+        achievementsPopupClosing = false;
 
         achievementsPopup.SetActive(true);
 

@@ -41,8 +41,8 @@ public class PlayerLevelingManager : MonoBehaviour
 
     /// <summary>
     /// Experience is a running total. At level L the next threshold is levelPrefs[L].experience.
-    /// Past the table it is the last entry times (1 + (L % 50) * 0.5): with a last entry of 10000,
-    /// level 52 gives 20000 and level 50 gives 10000.
+    /// Past the table it is the last entry times (1 + (L - length + 1) * 0.5): with 100 entries and
+    /// a last entry of 10000, level 100 gives 15000 and level 102 gives 25000.
     /// </summary>
     public void CalculateNextLevelExperienceRequired()
     {
@@ -52,7 +52,7 @@ public class PlayerLevelingManager : MonoBehaviour
         }
         else
         {
-            nextLevelExperienceRequired = (int)(((float)GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience) * (1f + (playerLevel % 50) * 0.5f));
+            nextLevelExperienceRequired = (int)(((float)GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience) * (1f + (playerLevel - GlobalVariables.globalVariables.configSO.levelPrefs.Length + 1) * 0.5f));
         }
 
         if (playerLevel == 1)
@@ -65,13 +65,13 @@ public class PlayerLevelingManager : MonoBehaviour
         }
         else if (playerLevel == GlobalVariables.globalVariables.configSO.levelPrefs.Length)
         {
-            previousLevelExperienceRequired = GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 2].experience;
+            previousLevelExperienceRequired = GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience;
         }
         else
         {
-            // This uses (L - 2) % 50. With a last entry of 10000, level 53 gives 10000 * 1.5 =
-            // 15000.
-            previousLevelExperienceRequired = (int)(((float)GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience) * (1f + ((playerLevel - 2) % 50) * 0.5f));
+            // The previous level's next threshold. With 100 entries and a last entry of 10000,
+            // level 102 gives 10000 * 2 = 20000.
+            previousLevelExperienceRequired = (int)(((float)GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience) * (1f + (playerLevel - GlobalVariables.globalVariables.configSO.levelPrefs.Length) * 0.5f));
         }
     }
 
@@ -104,14 +104,15 @@ public class PlayerLevelingManager : MonoBehaviour
     public void LevelUp()
     {
         // The level must rise before thresholds are recomputed and before levelPrefs[playerLevel -
-        // 1], the new level's entry, is read.
+        // 1], the new level's entry, is read. Past the table the last entry's scatter stays and no
+        // bet is added.
         playerLevel++;
         CalculateNextLevelExperienceRequired();
 
-        GlobalVariables.scatterFactor = GlobalVariables.globalVariables.configSO.levelPrefs[playerLevel - 1].scatterFactor;
+        GlobalVariables.scatterFactor = GlobalVariables.globalVariables.configSO.levelPrefs[Math.Min(playerLevel, GlobalVariables.globalVariables.configSO.levelPrefs.Length) - 1].scatterFactor;
         PlayerPrefs.SetInt("ScatterFactor", GlobalVariables.scatterFactor);
 
-        if (GlobalVariables.globalVariables.configSO.levelPrefs[playerLevel - 1].addMaxBet != 0)
+        if (playerLevel <= GlobalVariables.globalVariables.configSO.levelPrefs.Length && GlobalVariables.globalVariables.configSO.levelPrefs[playerLevel - 1].addMaxBet != 0)
         {
             // In scenes whose name contains "Level", the new bet option is shown at once.
             GlobalVariables.maxBetPerLineIndex++;

@@ -101,6 +101,16 @@ namespace SlotTests
                 w.ToLevel();
                 Assert.InRange(SecondsLeft(w), left - 15, left - 12);
             }
+            // Five hours in the background: the reward is ready, and still is after quitting.
+            using (var w = new World())
+            {
+                w.ToLevel().Run("pause");
+                PlayerPrefs.SetString("ExitTime", DateTime.Now.AddHours(-5).ToBinary().ToString());
+                w.Run("resume", "wait 1");
+                w.Restart();
+                w.ToLevel();
+                Assert.Contains("ClaimTokens: <Claim>", w.Show("FreeCoinsHolder"));
+            }
         }
 
         [Fact]
@@ -298,17 +308,18 @@ namespace SlotTests
                 Assert.Contains("ExperienceBar: [experience_bar] fill 0.25", w.Show("LevelHolder"));
                 Assert.Contains("LevelText: \"5\"", w.Show("LevelHolder"));
             }
-            // Past the table: the last entry times 1 + (level % 50) / 2.
+            // Past the table each level needs half the last entry more than the one before, from the
+            // last entry on; a spin levels up past it.
             int last = data[data.Length - 1].experience;
-            foreach (int level in new[] { data.Length, data.Length + 3 })
+            foreach (var (level, previous, next) in new[] { (data.Length, 1f, 1.5f), (data.Length + 50, 26f, 26.5f) })
             {
-                int next = (int)(last * (1f + (level % 50) * 0.5f));
-                using (var w = new World(1, null, new Dictionary<string, object> { { "PlayerLevel", level }, { "PlayerExperience", next - 1 } }))
+                using (var w = new World(1, null, new Dictionary<string, object> { { "PlayerLevel", level }, { "PlayerExperience", (int)(last * next) - 1 } }))
                 {
-                    Assert.Equal(next, PlayerLevelingManager.nextLevelExperienceRequired);
-                    Assert.False(PlayerLevelingManager.playerLevelingManager.CheckForLevelUp());
-                    PlayerLevelingManager.playerLevelingManager.AddExperience(1);
-                    Assert.True(PlayerLevelingManager.playerLevelingManager.CheckForLevelUp());
+                    Assert.Equal((int)(last * previous), PlayerLevelingManager.previousLevelExperienceRequired);
+                    Assert.Equal((int)(last * next), PlayerLevelingManager.nextLevelExperienceRequired);
+                    w.ToLevel().Run("GameplayManager BetButton", "wait 5");
+                    Assert.Contains("LevelText: \"" + (level + 1) + "\"", w.Show("LevelHolder"));
+                    Assert.Equal(level + 1, w.SavedInt("PlayerLevel"));
                 }
             }
         }

@@ -173,6 +173,28 @@ namespace SlotTests
                 Assert.Contains(Ui + "SpinButton/Spin: [spin]", shown);
                 Assert.Equal(5, w.SavedInt("Coins"));
             }
+
+            // Free spins won during auto spin, then auto spin again: one panel of spins left at a time.
+            using (var w = new World(1, data =>
+            {
+                Reels(0, 0, 1, 2, 3)(data);
+                data.levels["Level1"].reel1 = new[] { 0, 11, 11, 11, 11, 0, 0, 0, 0, 0, 1, 1, 1, 2, 2, 2 };
+            }))
+            {
+                w.ToLevel().Run("GameplayManager StartAutoSpin 10");
+                var seen = new List<string>();
+                for (int i = 0; i < 250; i++)
+                {
+                    string panels = w.Show("AutoSpinButton");
+                    bool spins = panels.Contains("AutoSpinButton/SpinsLeft: <ShowSpinsLeft>");
+                    bool free = panels.Contains("AutoSpinButton/FreeSpinsLeft: <ShowSpinsLeft>");
+                    Assert.False(spins && free, "both panels at " + i / 10.0 + " s");
+                    string now = spins ? "spins" : free ? "free" : null;
+                    if (now != null && (seen.Count == 0 || seen[seen.Count - 1] != now)) seen.Add(now);
+                    w.Run("wait 0.1");
+                }
+                Assert.Equal(new[] { "spins", "free", "spins" }, seen);
+            }
         }
 
         [Fact]
