@@ -483,8 +483,8 @@ public class GameplayManager : MonoBehaviour
 			claimTokensAnimator.Play("Claim", 0, 0f);
 		}
 
-		// PlayerPrefs returns 0 for a missing key, so on first run linesPlaying is 0 until the
-		// call below selects an offer.
+		// GlobalVariables saves 15 lines on a first run, before any level loads, so the key is
+		// always there.
 		linesPlaying = PlayerPrefs.GetInt("LinesPlaying");
 		RefreshPlayerLevelText();
 		RefreshPlayerExperience();
