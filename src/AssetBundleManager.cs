@@ -28,7 +28,7 @@ public class AssetBundleManager : MonoBehaviour {
     public AssetBundle loadedAssetBundle = new AssetBundle();
     private AssetBundle assetBundleDownloadOnly = new AssetBundle();
 
-	private int version = (int)1;
+	private int version = 1;
 
 	//Used for the GUIs, and View--Not needed, but useful if you want to have progress bars and information about the status of the download
 	[HideInInspector]

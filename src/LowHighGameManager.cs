@@ -169,7 +169,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[0] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[0] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[0],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[0],
                                 reward);
@@ -198,7 +198,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[1] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[1] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[1],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[1],
                                 reward);
@@ -229,7 +229,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[2] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[2] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[2],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[2],
                                 reward);
@@ -298,7 +298,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[0] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[0] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[0],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[0],
                                 reward);
@@ -326,7 +326,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[1] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[1] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[1],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[1],
                                 reward);
@@ -354,7 +354,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[2] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[2] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[2],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[2],
                                 reward);
@@ -420,7 +420,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[0] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[0] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[0],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[0],
                                 reward);
@@ -448,7 +448,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[1] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[1] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[1],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[1],
                                 reward);
@@ -476,7 +476,7 @@ public class LowHighGameManager : MonoBehaviour
                         }
                         else
                         {
-                            int reward = (int)((float)GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[2] * 1.1f);
+                            int reward = (int)(GlobalVariables.globalVariables.configSO.cardsInRowGuessedRewards[2] * 1.1f);
                             GameplayManager.Instance.achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.cardsInRowGuessedSprites[2],
                                 GlobalVariables.globalVariables.configSO.cardsInRowGuessedStrings[2],
                                 reward);

@@ -52,7 +52,7 @@ public class PlayerLevelingManager : MonoBehaviour
         }
         else
         {
-            nextLevelExperienceRequired = (int)(((float)GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience) * (1f + (playerLevel - GlobalVariables.globalVariables.configSO.levelPrefs.Length + 1) * 0.5f));
+            nextLevelExperienceRequired = (int)(GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience * (1f + (playerLevel - GlobalVariables.globalVariables.configSO.levelPrefs.Length + 1) * 0.5f));
         }
 
         if (playerLevel == 1)
@@ -71,7 +71,7 @@ public class PlayerLevelingManager : MonoBehaviour
         {
             // The previous level's next threshold. With 100 entries and a last entry of 10000,
             // level 102 gives 10000 * 2 = 20000.
-            previousLevelExperienceRequired = (int)(((float)GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience) * (1f + (playerLevel - GlobalVariables.globalVariables.configSO.levelPrefs.Length) * 0.5f));
+            previousLevelExperienceRequired = (int)(GlobalVariables.globalVariables.configSO.levelPrefs[GlobalVariables.globalVariables.configSO.levelPrefs.Length - 1].experience * (1f + (playerLevel - GlobalVariables.globalVariables.configSO.levelPrefs.Length) * 0.5f));
         }
     }
 
