@@ -310,10 +310,10 @@ public class GameplayManager : MonoBehaviour
 		for (int i = 0; i < GlobalVariables.globalVariables.rowsByColumn.Count; i++)
 		{
 			List<int> tempRowList = new List<int>();
-			List<int> tempRowList1 = new List<int>();
+			List<int> tempAnimationStateRowList = new List<int>();
 			List <Image> tempImagesList = new List<Image>();
 			slotMachine.Add(tempRowList);
-			slotMachineAnimationState.Add(tempRowList1);
+			slotMachineAnimationState.Add(tempAnimationStateRowList);
 			slotMachineImages.Add(tempImagesList);
 
 			for (int k = 0; k < GlobalVariables.globalVariables.rowsByColumn[i]; k++)
@@ -2253,7 +2253,7 @@ public class GameplayManager : MonoBehaviour
 			int howManyLineBoxesHitFromTheRight = 0;
 
 			int hitIndex = -1;
-			int hitIndex2 = -1;
+			int hitIndexFromTheRight = -1;
 
 			for (int j = 0; j < slotMachine.Count; j++)
 			{
@@ -2280,12 +2280,12 @@ public class GameplayManager : MonoBehaviour
 					if (slotMachine[(int)lines[i][slotMachine.Count - 1].x][(int)lines[i][slotMachine.Count - 1].y] != 11 && slotMachine[(int)lines[i][slotMachine.Count - 1].x][(int)lines[i][slotMachine.Count - 1].y] != 12)
 					{
 						howManyLineBoxesHitFromTheRight++;
-						hitIndex2 = slotMachine[(int)lines[i][slotMachine.Count - j - 1].x][(int)lines[i][slotMachine.Count - j - 1].y];
+						hitIndexFromTheRight = slotMachine[(int)lines[i][slotMachine.Count - j - 1].x][(int)lines[i][slotMachine.Count - j - 1].y];
 					}
 				}
 				else // check if the next field  is the same as the fisrt, hitIndex, or a bonus (10)
 				{
-					if (slotMachine[(int)lines[i][slotMachine.Count - j - 1].x][(int)lines[i][slotMachine.Count - j - 1].y] == hitIndex2 || slotMachine[(int)lines[i][slotMachine.Count - j - 1].x][(int)lines[i][slotMachine.Count - j - 1].y] == 10)
+					if (slotMachine[(int)lines[i][slotMachine.Count - j - 1].x][(int)lines[i][slotMachine.Count - j - 1].y] == hitIndexFromTheRight || slotMachine[(int)lines[i][slotMachine.Count - j - 1].x][(int)lines[i][slotMachine.Count - j - 1].y] == 10)
 					{
 						howManyLineBoxesHitFromTheRight++;
 					}
