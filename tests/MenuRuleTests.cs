@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SlotTests
 {
-    // The rules the menu's jobs rest on: the daily streak, the slots' locks, the wheel's rewards,
+    // The rules the menu rests on: the daily streak, the slots' locks, the wheel's rewards,
     // the level-up popup's closing.
     public class MenuRuleTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SlotTests
 {
-    // The main menu's jobs (J3-J13), one test each, by the player's taps and messages.
+    // What the main menu does, one test each, by the player's taps and messages.
     public class MenuTests
     {
         // Every wheel field pays the same.

@@ -13,7 +13,6 @@ namespace SlotTests
             return string.Format(Remind, seconds);
         }
 
-        // J30
         [Fact]
         public void MessagesFromTheActivityAreAnsweredInTheMenu()
         {
@@ -29,7 +28,6 @@ namespace SlotTests
             }
         }
 
-        // J31
         [Fact]
         public void TappedCallsReachTheActivityWithTheirArguments()
         {
@@ -44,7 +42,6 @@ namespace SlotTests
             }
         }
 
-        // J32
         [Fact]
         public void PauseSchedulesTheFreeCoinsReminderAndResumeCancelsIt()
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SlotTests
 {
-    // The jobs of a slot level (J14-J20), each as a player plays it in Level1.
+    // What a slot level does, each as a player plays it in Level1.
     public class SpinTests
     {
         // Level1's five reels, each a strip of one symbol, so every spin stops on these columns.
