@@ -73,7 +73,7 @@ public class CoinsManager : MonoBehaviour {
 
         coinsReward = PlayerPrefs.GetInt("CoinsReward");
 
-        TimeSpan timeLeftForReward = now.Subtract(lastExitTime);
+        TimeSpan timeSinceExit = now.Subtract(lastExitTime);
 
         coins = PlayerPrefs.GetInt("Coins");
 
@@ -84,13 +84,13 @@ public class CoinsManager : MonoBehaviour {
         // A missing "TimeLeftForCoinsReward" key reads as 0, so any elapsed time of zero or more
         // marks the reward ready. A clock set backwards gives a negative elapsed span, which adds
         // that time to the remaining wait.
-        if (((int)timeLeftForReward.TotalSeconds) >= PlayerPrefs.GetInt("TimeLeftForCoinsReward")) {
+        if (((int)timeSinceExit.TotalSeconds) >= PlayerPrefs.GetInt("TimeLeftForCoinsReward")) {
             coinsRewardReady = true;
             secondsLeftForNextCoinsReward = 0;
         } else {
             coinsRewardReady = false;
             secondsLeftForNextCoinsReward = PlayerPrefs.GetInt("TimeLeftForCoinsReward");
-            secondsLeftForNextCoinsReward -= (int)timeLeftForReward.TotalSeconds;
+            secondsLeftForNextCoinsReward -= (int)timeSinceExit.TotalSeconds;
 
             // The coroutine is started by its string name so that
             // StopCoroutine("CountSecondsForCoinsReward") in OnApplicationPause can find and stop

@@ -510,8 +510,8 @@ public class GameplayManager : MonoBehaviour
 		int collectedExperienceForLevel = PlayerLevelingManager.playerExperience - PlayerLevelingManager.previousLevelExperienceRequired;
 		// Fill is progress within the current level only. Example: previous 100, next 300,
 		// experience 150 gives 50 / 200 = 0.25.
-		float experienceLeftForLevel = (float)collectedExperienceForLevel / (float)totalExperienceForLevel;
-		experienceProgressBar.fillAmount = experienceLeftForLevel;
+		float currentProgressBarValue = (float)collectedExperienceForLevel / (float)totalExperienceForLevel;
+		experienceProgressBar.fillAmount = currentProgressBarValue;
 
 		SetAchievementsAtTheBegining();
 		SetGameplaySounds();
