@@ -2078,7 +2078,7 @@ public class GameplayManager : MonoBehaviour
 		}
 
 		// Runs after every spin result, on both the win and loss paths.
-		ZenvirixCMS.Instance.IsInterstitialAvailable(5);
+		ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.spinInterstitial);
 		canOpennScrollingMenus = true;
 	}
 
@@ -3269,7 +3269,7 @@ public class GameplayManager : MonoBehaviour
 		levelUpHolder.transform.GetChild(0).GetComponent<Animator>().Play("LevelUnlockedArrive", 0, 0f);
 		SoundManager.Instance.Play_LevelUnlocked();
 		StartCoroutine("ShowNewBetAndScatter");
-		ZenvirixCMS.Instance.IsInterstitialAvailable(8);
+		ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.levelUpInterstitial);
 	}
 
 	IEnumerator ShowNewBetAndScatter()
@@ -3528,7 +3528,7 @@ public class GameplayManager : MonoBehaviour
 	/// </summary>
 	IEnumerator ReturnToSlotsFromMiniGameCoroutine()
 	{
-		ZenvirixCMS.Instance.IsInterstitialAvailable(3);
+		ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.spinExitInterstitial);
 		gameplayMenu.SetActive(true);
 		RefreshCoinsText(coins.ToString());
 		roundWonText.text = totalWin.ToString();
@@ -3946,7 +3946,7 @@ public class GameplayManager : MonoBehaviour
 		AsyncOperation async = SceneManager.LoadSceneAsync("MainMenu");
 		async.allowSceneActivation = false;
 
-		ZenvirixCMS.Instance.ShowInterstitial(4);
+		ZenvirixCMS.Instance.ShowInterstitial(ZenvirixCMS.backInterstitial);
 		yield return new WaitForSeconds(2);
 		
 		async.allowSceneActivation = true;
@@ -4102,7 +4102,7 @@ public class GameplayManager : MonoBehaviour
 
 	public void WatchVideoPlusClicked()
 	{
-		ZenvirixCMS.Instance.IsVideoRewardAvailable(int.Parse("6"));
+		ZenvirixCMS.Instance.IsVideoRewardAvailable(int.Parse(ZenvirixCMS.coinsVideoReward));
 	}
 
 	public void ShowWatchVideoPopup()
@@ -4147,7 +4147,7 @@ public class GameplayManager : MonoBehaviour
 
 	public void WatchVideo()
 	{
-		ZenvirixCMS.Instance.ShowVideoReward(int.Parse("6"));
+		ZenvirixCMS.Instance.ShowVideoReward(int.Parse(ZenvirixCMS.coinsVideoReward));
 	}
 
 	public void WatchVideoReward()

@@ -277,7 +277,7 @@ public class LevelSelectManager : MonoBehaviour
 
     IEnumerator BackFromSlotsSelectCoroutine()
     {
-        ZenvirixCMS.Instance.IsInterstitialAvailable(4);
+        ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.backInterstitial);
 
         yield return new WaitForSeconds(1.1f);
         canSelectCasino = true;
@@ -347,7 +347,7 @@ public class LevelSelectManager : MonoBehaviour
 
         StartCoroutine("ShowNewBetAndScatter");
 
-        ZenvirixCMS.Instance.IsInterstitialAvailable(8);
+        ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.levelUpInterstitial);
     }
 
     IEnumerator ShowNewBetAndScatter()
@@ -763,7 +763,7 @@ public class LevelSelectManager : MonoBehaviour
 
     public void WatchVideoPlusClicked()
     {
-        ZenvirixCMS.Instance.IsVideoRewardAvailable(int.Parse("6"));
+        ZenvirixCMS.Instance.IsVideoRewardAvailable(int.Parse(ZenvirixCMS.coinsVideoReward));
     }
 
     public void ShowWatchVideoPopup()
@@ -818,7 +818,7 @@ public class LevelSelectManager : MonoBehaviour
 
     public void WatchVideo()
     {
-        ZenvirixCMS.Instance.ShowVideoReward(int.Parse("6"));
+        ZenvirixCMS.Instance.ShowVideoReward(int.Parse(ZenvirixCMS.coinsVideoReward));
     }
 
     public void WatchVideoReward()
@@ -930,7 +930,7 @@ public class LevelSelectManager : MonoBehaviour
                 HideLevelUp();
             } else if(casinoSelectMenu.activeInHierarchy && canSelectCasino && canSelectLevel)
             {
-                ZenvirixCMS.Instance.IsInterstitialAvailable(7);
+                ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.exitInterstitial);
             }
         }
     }

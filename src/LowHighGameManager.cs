@@ -511,7 +511,7 @@ public class LowHighGameManager : MonoBehaviour
     /// </summary>
     public void GamblingFinished()
     {
-        ZenvirixCMS.Instance.IsInterstitialAvailable(2);
+        ZenvirixCMS.Instance.IsInterstitialAvailable(ZenvirixCMS.doubleCoinsExitInterstitial);
         gamblingFinished = true;
         canGamble = false;
         EnableButtons();

@@ -482,7 +482,7 @@ public class ZenvirixCMS : MonoBehaviour
 		} catch {
 			// When the Android call throws, as it does outside a device, the reward path runs
 			// directly as if a video had finished.
-			VideoRewardStatus ("Reward#" + coinsVideoReward.ToString ());
+			VideoRewardStatus ("Reward#" + coinsVideoReward);
 			Debug.Log ("Error Contacting Android!");
 		}
 	}
