@@ -169,8 +169,8 @@ public class LevelSelectManager : MonoBehaviour
         int currentLevelExperience = PlayerLevelingManager.nextLevelExperienceRequired - PlayerLevelingManager.previousLevelExperienceRequired;
         int currentLevelExperienceCollected = PlayerLevelingManager.playerExperience - PlayerLevelingManager.previousLevelExperienceRequired;
         // Cast to float so the division keeps the fraction.
-        float incProgressBarValue = ((float)currentLevelExperienceCollected) / ((float)currentLevelExperience);
-        experienceProgressBar.fillAmount = incProgressBarValue;
+        float currentProgressBarValue = ((float)currentLevelExperienceCollected) / ((float)currentLevelExperience);
+        experienceProgressBar.fillAmount = currentProgressBarValue;
     }
 
     public IEnumerator ShowPlusCoinsAnimation()

@@ -92,9 +92,9 @@ public class LowHighGameManager : MonoBehaviour
             for (int i = 0; i < 11; i++)
             {
                 // Random.Range with ints excludes the upper bound, so values are 0 to 3.
-                int a = Random.Range(0, 4);
-                gameCards[i] = a;
-                cardsImages[i].sprite = cards[a];
+                int cardValue = Random.Range(0, 4);
+                gameCards[i] = cardValue;
+                cardsImages[i].sprite = cards[cardValue];
             }
         }
         else
@@ -107,9 +107,9 @@ public class LowHighGameManager : MonoBehaviour
             }
             for (int i = 0; i < 5; i++)
             {
-                int a = Random.Range(0, 4);
-                gameCards[i + 6] = a;
-                cardsImages[i + 6].sprite = cards[a];
+                int cardValue = Random.Range(0, 4);
+                gameCards[i + 6] = cardValue;
+                cardsImages[i + 6].sprite = cards[cardValue];
             }
         }
     }

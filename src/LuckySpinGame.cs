@@ -25,9 +25,9 @@ public class LuckySpinGame : MonoBehaviour
         public int coinsMultiplier;
         public int spins;
         public int diamonds;
-        public Reward(int coins, int spins, int diamonds)
+        public Reward(int coinsMultiplier, int spins, int diamonds)
         {
-            coinsMultiplier = coins;
+            this.coinsMultiplier = coinsMultiplier;
             this.spins = spins;
             this.diamonds = diamonds;
         }

@@ -138,18 +138,18 @@ public class SoundManager : MonoBehaviour
 
 
     //******************** SoundComponent ****************************
-    public IEnumerator FadeOut(AudioSource sound, float time)
+    public IEnumerator FadeOut(AudioSource sound, float volumeStep)
     {
         
             
         // Restored after stopping so the next FadeIn fades up to the full volume again.
         float originalVolume = sound.volume;
 
-        // time is a per-frame step, not seconds: 0.5 takes a volume of 1 to 0 in two frames. A
-        // step of 0 never ends the loop.
+        // volumeStep is taken each frame, not each second: 0.5 takes a volume of 1 to 0 in two
+        // frames. A step of 0 never ends the loop.
         while (sound.volume != 0f)
         {
-            sound.volume = Mathf.MoveTowards(sound.volume, 0, time);
+            sound.volume = Mathf.MoveTowards(sound.volume, 0, volumeStep);
             yield return null;
         }
 
@@ -159,7 +159,7 @@ public class SoundManager : MonoBehaviour
         
     }
 
-    public IEnumerator FadeIn(AudioSource sound, float time)
+    public IEnumerator FadeIn(AudioSource sound, float volumeStep)
     {
 
         float originalVolume = sound.volume;
@@ -175,7 +175,7 @@ public class SoundManager : MonoBehaviour
         // is at most the step.
         while (sound.volume != originalVolume)
         {
-            sound.volume = Mathf.MoveTowards(sound.volume, originalVolume, time);
+            sound.volume = Mathf.MoveTowards(sound.volume, originalVolume, volumeStep);
             yield return null;
         }
 

@@ -79,8 +79,8 @@ public class ZenvirixCMS : MonoBehaviour
 	{
 
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					// The native side receives one string, "event#key#parameter". A '#' inside any
 					// part shifts the fields.
 					jo.Call ("FlurryEvent", eventName + "#" + key + "#" + parameter);
@@ -381,8 +381,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void IsBannerAvailable (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("IsBannerAvailable", ID.ToString ());
 				}
 			}
@@ -394,8 +394,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowBanner (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowBanner", ID.ToString ());
 				}
 			}
@@ -408,8 +408,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void HideBanner ()
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("HideBanner");
 				}
 			}
@@ -421,8 +421,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void IsInterstitialAvailable (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("IsInterstitialAvailable", ID.ToString ());
 				}
 			}
@@ -435,8 +435,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowInterstitial (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowInterstitial", ID.ToString ());
 				}
 			}
@@ -448,8 +448,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowStartInterstitial (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowStartInterstitial", ID.ToString ());
 				}
 			}
@@ -461,8 +461,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowExitInterstitial (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowExitInterstitial", ID.ToString ());
 				}
 			}
@@ -474,8 +474,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void IsVideoRewardAvailable (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("IsVideoRewardAvailable", ID.ToString ());
 				}
 			}
@@ -490,8 +490,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowVideoReward (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowVideoReward", ID.ToString ());
 				}
 			}
@@ -503,8 +503,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowStickeeAds (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowStickeeAds", ID.ToString ());
 				}
 			}
@@ -516,8 +516,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void HideStickeeAds (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("HideStickeeAds", ID.ToString ());
 				}
 			}
@@ -529,8 +529,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void IsStickeeAdsAvailable (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("IsStickeeAdsAvailable", ID.ToString ());
 				}
 			}
@@ -542,8 +542,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void GetCurrentTimeFromServer ()
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("GetCurrentTimeFromServer");
 				}
 			}
@@ -555,8 +555,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void GetValueFromServer (int serverOptionID, int serverFieldID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("getValueFromServer", serverOptionID.ToString (), serverFieldID.ToString ());
 				}
 			}
@@ -569,8 +569,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void GetValueFromServerByButton ()
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					// Uses the IDs stored by SetOptionIDByButton and SetFieldIDByButton, so both
 					// must be set first. If either is still null, the exception is caught and only
 					// logged.
@@ -596,8 +596,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void IsADreadyForActionForID (int ID)
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("IsADreadyForActionForID", ID.ToString ());
 				}
 			}
@@ -609,8 +609,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void ShowChartboostAd ()
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("ShowChartboostAd");
 				}
 			}
@@ -623,8 +623,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void CMSLoadingStarted ()
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("CMSLoadingStarted");
 				}
 			}
@@ -636,8 +636,8 @@ public class ZenvirixCMS : MonoBehaviour
 	public void CMSLoadingHidden ()
 	{
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("CMSLoadingHidden");
 				}
 			}
@@ -660,8 +660,8 @@ public class ZenvirixCMS : MonoBehaviour
 
 	public void StartInterstitialBeforeSplashFinished () {
 		try {
-			using (AndroidJavaClass jc2 = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
-				using (AndroidJavaObject jo = jc2.GetStatic<AndroidJavaObject> ("currentActivity")) {
+			using (AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer")) {
+				using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity")) {
 					jo.Call ("StartInterstitialBeforeSplashFinished");
 				}
 			}
