@@ -78,7 +78,6 @@ public class AssetBundleManager : MonoBehaviour {
             XElement TextFile = XElement.Parse(levelData);
             IEnumerable < XElement >
             elements = TextFile.Elements();
-            int numberOfLevels = elements.Count<XElement>();
             if (elements.ElementAt(0).Name.ToString().Equals("path"))
             {
                 serverPath = elements.ElementAt(0).Value;

@@ -117,7 +117,7 @@ public class LuckySpinGame : MonoBehaviour
             yield return new WaitForSeconds(0.3f);
             if (SceneManager.GetActiveScene().name == "MainMenu")
             {
-                CoinsManager.coinsManager.EarnCoins((int)(10 * rewards[rewardIndex].coinsMultiplier));
+                CoinsManager.coinsManager.EarnCoins(10 * rewards[rewardIndex].coinsMultiplier);
                 LevelSelectManager.levelSelectManager.RefreshCoinsText(CoinsManager.coins.ToString());
             }
             else
@@ -135,13 +135,13 @@ public class LuckySpinGame : MonoBehaviour
             yield return new WaitForSeconds(0.3f);
             if (SceneManager.GetActiveScene().name == "MainMenu")
             {
-                // Experience is diamonds times 50 times scatterFactor, truncated; 2 diamonds at
-                // factor 1 gives 100.
-                LevelSelectManager.levelSelectManager.AddExp((int)(rewards[rewardIndex].diamonds * 50 * GlobalVariables.scatterFactor));
+                // Experience is diamonds times 50 times scatterFactor; 2 diamonds at factor 1 gives
+                // 100.
+                LevelSelectManager.levelSelectManager.AddExp(rewards[rewardIndex].diamonds * 50 * GlobalVariables.scatterFactor);
             }
             else
             {
-                GameplayManager.Instance.AddExp((int)(rewards[rewardIndex].diamonds * 50 * GlobalVariables.scatterFactor));
+                GameplayManager.Instance.AddExp(rewards[rewardIndex].diamonds * 50 * GlobalVariables.scatterFactor);
             }
             yield return new WaitForSeconds(1.2f);
         }
