@@ -122,11 +122,11 @@ public class GameplayManager : MonoBehaviour
 	/// advances the strip position by one. StopSpinningCoroutine clears it just before SetOneSlot,
 	/// so the last event shows the chosen stop without moving past it.
 	/// </summary>
-	private bool slotStoppedSppinning1;
-	private bool slotStoppedSppinning2;
-	private bool slotStoppedSppinning3;
-	private bool slotStoppedSppinning4;
-	private bool slotStoppedSppinning5;
+	private bool slotSpinning1;
+	private bool slotSpinning2;
+	private bool slotSpinning3;
+	private bool slotSpinning4;
+	private bool slotSpinning5;
 
 	private List<int> hitsPerLine;
 	public Transform linesIndicatorsHolder;
@@ -1009,7 +1009,7 @@ public class GameplayManager : MonoBehaviour
 
 	/// <summary>
 	/// Called once per column while reels are stopping. It fixes the column on its pre-picked stop,
-	/// then refreshes its sprites. slotStoppedSppinningN must already be false, or the index
+	/// then refreshes its sprites. slotSpinningN must already be false, or the index
 	/// advances past the stop.
 	/// </summary>
 	public void SetOneSlot(int slotIndex)
@@ -1104,7 +1104,7 @@ public class GameplayManager : MonoBehaviour
 					}
 				}
 
-				if (slotStoppedSppinning1)
+				if (slotSpinning1)
 				{
 					currentMiddleLineIndex1++;
 
@@ -1169,7 +1169,7 @@ public class GameplayManager : MonoBehaviour
 					}
 				}
 
-				if (slotStoppedSppinning2)
+				if (slotSpinning2)
 				{
 					currentMiddleLineIndex2++;
 
@@ -1234,7 +1234,7 @@ public class GameplayManager : MonoBehaviour
 					}
 				}
 
-				if (slotStoppedSppinning3)
+				if (slotSpinning3)
 				{
 					currentMiddleLineIndex3++;
 
@@ -1299,7 +1299,7 @@ public class GameplayManager : MonoBehaviour
 					}
 				}
 
-				if (slotStoppedSppinning4)
+				if (slotSpinning4)
 				{
 					currentMiddleLineIndex4++;
 
@@ -1364,7 +1364,7 @@ public class GameplayManager : MonoBehaviour
 					}
 				}
 
-				if (slotStoppedSppinning5)
+				if (slotSpinning5)
 				{
 					currentMiddleLineIndex5++;
 
@@ -1423,11 +1423,11 @@ public class GameplayManager : MonoBehaviour
 				canSpin = false;
 				spinning = true;
 				// All reels scroll from now until StopSpinningCoroutine clears each flag.
-				slotStoppedSppinning1 = true;
-				slotStoppedSppinning2 = true;
-				slotStoppedSppinning3 = true;
-				slotStoppedSppinning4 = true;
-				slotStoppedSppinning5 = true;
+				slotSpinning1 = true;
+				slotSpinning2 = true;
+				slotSpinning3 = true;
+				slotSpinning4 = true;
+				slotSpinning5 = true;
 				canPlayDoubleGame = false;
 
 				if (doubleButtonAnimator.GetCurrentAnimatorStateInfo(0).IsName("ShowButton"))
@@ -1588,19 +1588,19 @@ public class GameplayManager : MonoBehaviour
 			switch (i)
 			{
 				case 0:
-					slotStoppedSppinning1 = false;
+					slotSpinning1 = false;
 					break;
 				case 1:
-					slotStoppedSppinning2 = false;
+					slotSpinning2 = false;
 					break;
 				case 2:
-					slotStoppedSppinning3 = false;
+					slotSpinning3 = false;
 					break;
 				case 3:
-					slotStoppedSppinning4 = false;
+					slotSpinning4 = false;
 					break;
 				case 4:
-					slotStoppedSppinning5 = false;
+					slotSpinning5 = false;
 					break;
 				default:
 					break;
@@ -2326,8 +2326,8 @@ public class GameplayManager : MonoBehaviour
 	/// </summary>
 	public void CheckForLuckySpinsAndBonusExp()
 	{
+		int freeSpinHits = 0;
 		int luckySpinHits = 0;
-		int bonusExpHits = 0;
 
 		for (int i = 0; i < slotMachine.Count; i++)
 		{
@@ -2336,11 +2336,11 @@ public class GameplayManager : MonoBehaviour
 				if(slotMachine[i][j] == 11)
 				{
 					slotMachineImages[i][j].transform.GetChild(0).GetComponent<Animator>().Play("Hit", 0, 0f);
-					luckySpinHits++;
+					freeSpinHits++;
 				}
 				else if(slotMachine[i][j] == 12)
 				{
-					bonusExpHits++;
+					luckySpinHits++;
 				}
 			}
 		}
@@ -2348,10 +2348,10 @@ public class GameplayManager : MonoBehaviour
 		// Three or four 11s award free spins from the type12 table. Five or more are capped at the
 		// five-hit award. Example: four 11s add 5 free spins. The awards add to any existing
 		// count.
-		if (luckySpinHits >= 3 && luckySpinHits < 5)
+		if (freeSpinHits >= 3 && freeSpinHits < 5)
 		{
 			playFreeSpinAnimation = true;
-			freeSpinCounter += CalculateWinForSign(11, luckySpinHits);
+			freeSpinCounter += CalculateWinForSign(11, freeSpinHits);
 		
 			if (!AchievementIsAlreadyUnlocked(0, 3))
 			{
@@ -2383,10 +2383,10 @@ public class GameplayManager : MonoBehaviour
 				}
 				else
 				{
-					int luckySpinCounter = PlayerPrefs.GetInt("LuckySpinCounter");
-					luckySpinCounter++;
+					int freeSpinRoundCounter = PlayerPrefs.GetInt("LuckySpinCounter");
+					freeSpinRoundCounter++;
 
-					if (luckySpinCounter == 50)
+					if (freeSpinRoundCounter == 50)
 					{
 						UnlockAchievement(4, 7);
 						achievementUnlockedHolder.ShowAchievement(GlobalVariables.globalVariables.configSO.specialAchievementsSprites[7], GlobalVariables.globalVariables.configSO.specialAchievementsStrings[7], GlobalVariables.globalVariables.configSO.specialAchievementsRewards[7]);
@@ -2396,13 +2396,13 @@ public class GameplayManager : MonoBehaviour
 					}
 					else
 					{
-						PlayerPrefs.SetInt("LuckySpinCounter", luckySpinCounter);
+						PlayerPrefs.SetInt("LuckySpinCounter", freeSpinRoundCounter);
 						PlayerPrefs.Save();
 					}
 				}
 			}
 		}
-		else if (luckySpinHits >= 5)
+		else if (freeSpinHits >= 5)
 		{
 			playFreeSpinAnimation = true;
 			freeSpinCounter += CalculateWinForSign(11, 5);
@@ -2439,21 +2439,21 @@ public class GameplayManager : MonoBehaviour
 			freeSpinCounterText.text = freeSpinCounter.ToString();
 		}
 
-		if(luckySpinHits > 0)
+		if(freeSpinHits > 0)
 		{
 			SoundManager.Instance.Play_DiamondSlot();
 			// Experience for each symbol 11 seen, even one or two. Example: with two hits and a
 			// scatterFactor of 1, 100 experience is added.
-			AddExp(luckySpinHits * 50 * GlobalVariables.scatterFactor);
+			AddExp(freeSpinHits * 50 * GlobalVariables.scatterFactor);
 		}
 
 		// Lucky spins are replaced rather than added to: fewer than three 12s sets the counter to
 		// 0. Example: three 12s give 1 lucky spin and start the wheel game after the result.
-		if (bonusExpHits >= 3 && bonusExpHits < 5)
+		if (luckySpinHits >= 3 && luckySpinHits < 5)
 		{
-			luckySpinCounter = CalculateWinForSign(12, bonusExpHits);
+			luckySpinCounter = CalculateWinForSign(12, luckySpinHits);
 		}
-		else if(bonusExpHits >= 5)
+		else if(luckySpinHits >= 5)
 		{
 			luckySpinCounter = CalculateWinForSign(12, 5);
 		}
